@@ -259,14 +259,14 @@ namespace Syncfusion.Licensing
                     string key = listVwKeys.SelectedItems[0].ToString();
                     licenseManager.RemoveKey(key);
                     Logger.LogWriter(Logger.LogMessageFormat("Remove Syncfusion Essentialstudio product Key from Registry", "Remove existing Product Key"));
-                    string path = @"..\..\Utilities\InstallInfoGenerator\InstallInfo.xml";
+                    string path = @"../../Utilities/InstallInfoGenerator/InstallInfo.xml";
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
                     doc.Load(path);
                     string version = doc.SelectSingleNode("InstallInfo/CurrentTargetFrameworkVersion").InnerText;
 
                     Process cmd = new Process();
-                    cmd.StartInfo.FileName = @"..\..\Utilities\InstallInfoGenerator\InstallInfoGenerator.exe";
+                    cmd.StartInfo.FileName = @"../../Utilities/InstallInfoGenerator/InstallInfoGenerator.exe";
                     // The platform is quoted so that a value containing spaces reaches the
                     // generator as a single argument.
                     cmd.StartInfo.Arguments = "\"" + platform + "\"";
@@ -428,7 +428,7 @@ namespace Syncfusion.Licensing
                         // The second argument is the version and the upper-cased platform tag
                         // joined by a comma, e.g. "4.1.0.*,ES".
                         licenseManager.AddKey(unlockKey, appVersion + "," + platforms.ToUpper());
-                        string path = @"..\..\Utilities\InstallInfoGenerator\InstallInfo.xml";
+                        string path = @"../../Utilities/InstallInfoGenerator/InstallInfo.xml";
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
                         doc.Load(path);
@@ -437,7 +437,7 @@ namespace Syncfusion.Licensing
                         string version = doc.SelectSingleNode("InstallInfo/CurrentTargetFrameworkVersion").InnerText;
                         toolStripProgressBar1.PerformStep();
                         Process cmd = new Process();
-                        cmd.StartInfo.FileName = @"..\..\Utilities\InstallInfoGenerator\InstallInfoGenerator.exe";
+                        cmd.StartInfo.FileName = @"../../Utilities/InstallInfoGenerator/InstallInfoGenerator.exe";
                         cmd.StartInfo.Arguments = "\"" + platform + "\"";
                         cmd.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                         cmd.StartInfo.UseShellExecute = false;
@@ -523,14 +523,14 @@ namespace Syncfusion.Licensing
                 string key = listVwKeys.SelectedItems[0].ToString();
                 licenseManager.RemoveKey(key);
                 Logger.LogWriter(Logger.LogMessageFormat("Remove Syncfusion Essentialstudio product Key from Registry", "Remove existing Product Key"));
-                string path = @"..\..\Utilities\InstallInfoGenerator\InstallInfo.xml";
+                string path = @"../../Utilities/InstallInfoGenerator/InstallInfo.xml";
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
                 doc.Load(path);
                 string version = doc.SelectSingleNode("InstallInfo/CurrentTargetFrameworkVersion").InnerText;
 
                 Process cmd = new Process();
-                cmd.StartInfo.FileName = @"..\..\Utilities\InstallInfoGenerator\InstallInfoGenerator.exe";
+                cmd.StartInfo.FileName = @"../../Utilities/InstallInfoGenerator/InstallInfoGenerator.exe";
                 cmd.StartInfo.Arguments = "\"" + platform + "\"";
                 cmd.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 cmd.StartInfo.UseShellExecute = false;
