@@ -2,7 +2,6 @@
 // unlock keys for real, one registry value per key (name: the key, data: its "version,PLATFORM"
 // value) under HKEY_CURRENT_USER\Software\LicenseKeyStore. It cannot decode keys: the key check is
 // a licence check and stays in force, so no key is ever accepted by it.
-using System;
 using Microsoft.Win32;
 
 namespace Syncfusion.Licensing
