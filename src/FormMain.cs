@@ -210,10 +210,9 @@ namespace Syncfusion.Licensing
                 if (values == null)
                     return;
                 string listOfKey = string.Empty;
-                int i = 0;                
                 // Only the first entry is checked against the key shape (leading "@", trailing
                 // "="). An empty array makes values[0] throw, which lands in the catch below.
-                if (values[i].Trim().StartsWith("@") && values[i].Trim().EndsWith("="))
+                if (values[0].Trim().StartsWith("@") && values[0].Trim().EndsWith("="))
                 {
                     foreach (string value in values)
                     {
@@ -314,7 +313,7 @@ namespace Syncfusion.Licensing
                 // requested for it.
                 if (key == null || key == NoKeysFound || key == "")
                     return;
-                string header = "Unlock Key - " + key + "";
+                string header = "Unlock Key - " + key;
                 txtDetails.Text = header + licenseManager.GetKeyDiagnosticInformation(key);
             }
             catch (Exception ex)
