@@ -48,9 +48,9 @@ namespace Syncfusion.Licensing
                 // here and acted on in FormMain_Load.
                 toClose = true;
                 if (File.Exists("LicenseManager.log"))
-                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 else
-                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
             }
 
 
@@ -232,9 +232,9 @@ namespace Syncfusion.Licensing
                 DisplayException(ex);
                 Logger.LogWriter(Logger.LogMessageFormat("Copying Product key", "Copy Key"));
                 if (File.Exists("LicenseManager.log"))
-                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 else
-                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
 
             }
 		}
@@ -291,9 +291,9 @@ namespace Syncfusion.Licensing
                     Environment.CurrentDirectory = directoryPath;
                     Logger.LogWriter(Logger.LogMessageFormat("Remove Syncfusion Essentialstudio product Key from Registry", ex.StackTrace, "Remove existing Product Key"));
                     if (File.Exists("LicenseManager.log"))
-                        File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     else
-                        File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
 
 
                 }
@@ -322,9 +322,9 @@ namespace Syncfusion.Licensing
                 Environment.CurrentDirectory = directoryPath;
                 Logger.LogWriter(Logger.LogMessageFormat("View key Information", ex.StackTrace, "View Product Key information"));
                 if (File.Exists("LicenseManager.log"))
-                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 else
-                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
 
             }
         }
@@ -463,9 +463,9 @@ namespace Syncfusion.Licensing
                             Environment.CurrentDirectory = directoryPath;
                             Logger.LogWriter(Logger.LogMessageFormat("Add new Syncfusion Essentialstudio product Key", ex.StackTrace, "Add new Product Key"));
                             if (File.Exists("LicenseManager.log"))
-                                File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                                File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                             else
-                                File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                                File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                         }
 
                         // The working directory is restored here on success; the catch blocks
@@ -481,7 +481,7 @@ namespace Syncfusion.Licensing
                     else
                         MessageBox.Show("Please enter the valid Syncfusion unlock key", "Syncfusion License Manager");
                 }
-                else if (unlockKey.StartsWith("@") && unlockKey.EndsWith("=") && IsRegisteredKey != false)
+                else if (unlockKey.StartsWith("@") && unlockKey.EndsWith("=") && IsRegisteredKey)
                     MessageBox.Show("Given key is already registered", "Syncfusion License Manager");
                 else
                     MessageBox.Show("Please enter the valid Syncfusion unlock key", "Syncfusion License Manager");
@@ -496,9 +496,9 @@ namespace Syncfusion.Licensing
                 toolStripStatusLabel1.Text = "";
                 toolStripProgressBar1.Visible = false;
                 if (File.Exists("LicenseManager.log"))
-                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 else
-                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
             }
         }
 
@@ -547,9 +547,9 @@ namespace Syncfusion.Licensing
                 Environment.CurrentDirectory = directoryPath;
                 Logger.LogWriter(Logger.LogMessageFormat("Remove Syncfusion Essentialstudio product Key from Registry", ex.StackTrace, "Remove existing Product Key"));
                 if (File.Exists("LicenseManager.log"))
-                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("LicenseManager.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 else
-                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("LicenseManager.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
 
 
             }
