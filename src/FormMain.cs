@@ -272,8 +272,8 @@ namespace Syncfusion.Licensing
                     cmd.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     cmd.StartInfo.UseShellExecute = false;
                     cmd.StartInfo.CreateNoWindow = true;
-                    // From here on, relative paths resolve against the generator's folder,
-                    // including the log file written in the catch below.
+                    // From here on, relative paths resolve against the generator's folder; the
+                    // catch below restores the starting folder before it logs.
                     Environment.CurrentDirectory = Path.GetDirectoryName(cmd.StartInfo.FileName);
                     cmd.Start();
                     // This blocks the UI thread until the generator exits, so RefreshKeys sees its
